@@ -39,7 +39,7 @@ namespace Galrenix
             // 20100101..20991231 and the end is after the start.
             REP.InicioHrVerao = "20100101";
             REP.FimHrVerao = "20100102";
-            REP.Status = (int)cAuxiEnum.Status.padrao;
+            REP.Status = cStatus.NULL;
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace Galrenix
                         REP.FimHrVerao = cFormatar.VerificarCampoSTR(Dr["repFimHrVerao"]);
                         // Loaded rows are marked as up to date, so Salvar skips them until their
                         // Status is changed.
-                        REP.Status = (int)cAuxiEnum.Status.emdia; 
+                        REP.Status = cStatus.BANCO; 
 
                         ListaREP.Add(REP);
                     }
@@ -107,11 +107,11 @@ namespace Galrenix
             {
                 foreach (tbREP REP in ListaREP)
                 {
-                    // Any status besides nova, alterada and excluida, such as padrao or emdia, is
+                    // Any status besides NOVO, ALTERADO and EXCLUIDO, such as NULL or BANCO, is
                     // left untouched.
                     switch (REP.Status)
                     {
-                        case (int)cAuxiEnum.Status.nova:
+                        case cStatus.NOVO:
                             {
                                 if (IncluirREP(REP).Equals(false))
                                 {
@@ -121,7 +121,7 @@ namespace Galrenix
                                 break;
                             }
 
-                        case (int)cAuxiEnum.Status.alterada:
+                        case cStatus.ALTERADO:
                             {
                                 if (AlterarREP(REP).Equals(false))
                                 {
@@ -131,7 +131,7 @@ namespace Galrenix
                                 break;
                             }
 
-                        case (int)cAuxiEnum.Status.excluida:
+                        case cStatus.EXCLUIDO:
                             {
                                 if (ExcluirREP(REP).Equals(false))
                                 {

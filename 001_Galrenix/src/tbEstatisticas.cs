@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using System.Data.SqlServerCe;
 
 namespace Galrenix
 {
@@ -64,25 +63,24 @@ namespace Galrenix
 
         public String GetValorCFG(RepGalrenix.REP.eParamSetConfig Parametro)
         {
+            // Dates are kept as yyyyMMdd; the device takes yyyyMMddhhmmss, so they start at 00:00:00.
             switch (Parametro)
             {
-                case RepGalrenix.REP.eParamSetConfig.INDEX_REP_IP:
+                case RepGalrenix.REP.eParamSetConfig.EnderecoIP:
                     return IP;
-                case RepGalrenix.REP.eParamSetConfig.INDEX_REP_Porta:
+                case RepGalrenix.REP.eParamSetConfig.PortaUDP:
                     return Porta.ToString();
-                case RepGalrenix.REP.eParamSetConfig.INDEX_REP_Mascara:
+                case RepGalrenix.REP.eParamSetConfig.MascaraRede:
                     return Mascara;
-                case RepGalrenix.REP.eParamSetConfig.INDEX_REP_Roteador:
+                case RepGalrenix.REP.eParamSetConfig.Roteador:
                     return Roteador;
-                case RepGalrenix.REP.eParamSetConfig.INDEX_REP_Senha:
+                case RepGalrenix.REP.eParamSetConfig.Senha:
                     return Senha.ToString();
-                case RepGalrenix.REP.eParamSetConfig.INDEX_REP_ConfirmarSenha:
-                    return "1";
-                case RepGalrenix.REP.eParamSetConfig.INDEX_REP_InicioHorarioVerao:
-                    return InicioHrVerao.ToString();
-                case RepGalrenix.REP.eParamSetConfig.INDEX_REP_FimHorarioVerao:
-                    return FimHrVerao.ToString();
-                        case RepGalrenix.REP.eParamSetConfig.INDEX_REP_SetRelogioSistema:
+                case RepGalrenix.REP.eParamSetConfig.InicioHorarioVerao:
+                    return InicioHrVerao.ToString().PadRight(14, '0');
+                case RepGalrenix.REP.eParamSetConfig.FimHorarioVerao:
+                    return FimHrVerao.ToString().PadRight(14, '0');
+                        case RepGalrenix.REP.eParamSetConfig.AjusteRelogio:
                             return cFormatar.FormatarDataAAAAMMDD() + cFormatar.FormatarHoraHHMMSS();
                     default:
                     return "";

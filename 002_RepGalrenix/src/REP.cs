@@ -511,6 +511,92 @@ namespace RepGalrenix
             }
         }
 
+        /// <summary>
+        /// Grava no REP um template biométrico do empregado.
+        /// </summary>
+        /// <param name="IP">Endereço IP ou Host (SITE) do REP</param>
+        /// <param name="Porta">Número da porta UDP do REP</param>
+        /// <param name="Senha">Senha do REP. Se não houver senha utilizar 0.</param>
+        /// <param name="PIS">Número do PIS do empregado</param>
+        /// <param name="Template">Template biométrico (512 bytes)</param>
+        /// <returns>Retorna TRUE se a operação for realizada com sucesso. Caso contrário, retorna FALSE.</returns>
+        [DispId(13)]
+        [ComVisible(true)]
+        public bool CadastrarBiometria(string IP, int Porta, int Senha, string PIS, byte[] Template)
+        {
+            try
+            {
+                long _PIS = long.Parse(_funcoes.TirarCaracteresEstranhos(PIS));
+
+                IPv4Valido(IP, ref IP);
+
+                // Packet layout: command at 0, PIS at 1-6 (12 BCD digits), then the template.
+                byte[] _DadosSinc = new byte[7 + Template.Length];
+
+                _DadosSinc[0] = 54; // ESCRITA - BIOMETRIA
+
+                byte[] Buff = new byte[1];
+
+                _funcoes.ConverterInt64ParaBCD(_PIS, ref Buff, 12);
+
+                Array.Copy(Buff, 0, _DadosSinc, 1, 6);
+
+                Array.Copy(Template, 0, _DadosSinc, 7, Template.Length);
+
+                string _Valor = "";
+
+                return EnviarDadosSYNC(IP, Porta, Senha, _DadosSinc, ref _Valor, eSentidoDados.Enviando);
+            }
+            catch (Exception ex)
+            {
+                _log.Adicionar(ex.Message);
+
+                ErrorException = ex;
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Exclui do REP todos os templates biométricos do empregado.
+        /// </summary>
+        /// <param name="IP">Endereço IP ou Host (SITE) do REP</param>
+        /// <param name="Porta">Número da porta UDP do REP</param>
+        /// <param name="Senha">Senha do REP. Se não houver senha utilizar 0.</param>
+        /// <param name="PIS">Número do PIS do empregado</param>
+        /// <returns>Retorna TRUE se a operação for realizada com sucesso. Caso contrário, retorna FALSE.</returns>
+        [DispId(14)]
+        [ComVisible(true)]
+        public bool ExcluirBiometriasEmpregado(string IP, int Porta, int Senha, string PIS)
+        {
+            try
+            {
+                long _PIS = long.Parse(_funcoes.TirarCaracteresEstranhos(PIS));
+
+                IPv4Valido(IP, ref IP);
+
+                byte[] _DadosSinc = new byte[7];
+
+                _DadosSinc[0] = 55; // EXCLUIR - BIOMETRIAS DO EMPREGADO
+
+                byte[] Buff = new byte[1];
+
+                _funcoes.ConverterInt64ParaBCD(_PIS, ref Buff, 12);
+
+                Array.Copy(Buff, 0, _DadosSinc, 1, 6);
+
+                string _Valor = "";
+
+                return EnviarDadosSYNC(IP, Porta, Senha, _DadosSinc, ref _Valor, eSentidoDados.Enviando);
+            }
+            catch (Exception ex)
+            {
+                _log.Adicionar(ex.Message);
+
+                ErrorException = ex;
+                return false;
+            }
+        }
+
         #endregion
 
         #region MÉTODOS PÚBLICOS - ADMINISTRAÇÃO DO REP
