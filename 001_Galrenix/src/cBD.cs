@@ -39,8 +39,8 @@ namespace Galrenix
         }
 
         /// <summary>
-        /// Requires Conectar first. _tr is never cleared after commit or rollback, so later
-        /// commands keep getting the finished transaction.
+        /// Requires Conectar first. Commit and rollback clear _tr, so later commands run outside
+        /// the finished transaction.
         /// </summary>
         public void BeginTrans()
         {
@@ -59,6 +59,7 @@ namespace Galrenix
             try
             {
                 _tr.Commit();
+                _tr = null;
             }
             catch (Exception)
             {
@@ -71,6 +72,7 @@ namespace Galrenix
             try
             {
                 _tr.Rollback();
+                _tr = null;
             }
             catch (Exception)
             {

@@ -60,8 +60,8 @@ namespace Galrenix
         public cBancoXML(string NomeBanco, sCampos[] Campos)
         {
             string path = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            string ARQ_XML = path + "\\" + NomeBanco + ".xml";
-            string ARQ_XSD = path + "\\" + NomeBanco + ".xsd";
+            string ARQ_XML = Path.Combine(path, NomeBanco + ".xml");
+            string ARQ_XSD = Path.Combine(path, NomeBanco + ".xsd");
 
             Construtor(NomeBanco, Campos, ARQ_XML, ARQ_XSD);
 

@@ -321,9 +321,8 @@ namespace Galrenix
         }
 
         /// <summary>
-        /// The code is string.GetHashCode of start+serial+date+end. That hash is not fixed across
-        /// .NET versions or 64/32-bit runtimes, and a change makes Buscar delete rows whose codes
-        /// no longer match.
+        /// The code is a 32-bit FNV-1a hash of start+serial+date+end, the same in every process
+        /// and runtime; a row whose code does not match is deleted by Buscar.
         /// </summary>
         private string GerarCodigo(tbMapeamentoMRP MAP)
         {
@@ -336,7 +335,11 @@ namespace Galrenix
 
             string texto = Texto.ToString(); 
 
-            return texto.GetHashCode().ToString(); 
+            int Hash = unchecked((int)2166136261);
+            foreach (char C in texto)
+                Hash = unchecked((Hash ^ C) * 16777619);
+
+            return Hash.ToString(); 
         }
         #endregion
 
