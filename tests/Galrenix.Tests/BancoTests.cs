@@ -48,6 +48,7 @@ namespace Galrenix.Tests
 
             DataTable Tabela = null;
             Assert.True(Pes.Buscar(ref Tabela), Pes.errMessage);
+            Assert.Equal(typeof(string), Tabela.Columns["pesPossuiBio"].DataType);
             Assert.Equal(new[] { "000098765432;ANA;;1", "012345678900;JOSE DA SILVA;2002;0" },
                 Tabela.Rows.Cast<DataRow>().Select(r => string.Join(";", r.ItemArray)).OrderBy(s => s));
 
