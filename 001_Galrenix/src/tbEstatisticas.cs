@@ -63,7 +63,8 @@ namespace Galrenix
 
         public String GetValorCFG(RepGalrenix.REP.eParamSetConfig Parametro)
         {
-            // Dates are kept as yyyyMMdd; the device takes yyyyMMddhhmmss, so they start at 00:00:00.
+            // Dates are kept as yyyyMMdd; the device takes yyyyMMddhhmmss, so they start at
+            // 00:00:00.
             switch (Parametro)
             {
                 case RepGalrenix.REP.eParamSetConfig.EnderecoIP:

@@ -3,8 +3,8 @@ using System.Data;
 namespace RepGalrenix
 {
     /// <summary>
-    /// Base for employee list collectors: call Abrir once, then GravarRegistro per record, then Fechar
-    /// to hand the result out through the matching ref parameter.
+    /// Base for employee list collectors: call Abrir once, then GravarRegistro per record, then
+    /// Fechar to hand the result out through the matching ref parameter.
     /// </summary>
     internal abstract class cCadEmpregados
     {
@@ -19,7 +19,8 @@ namespace RepGalrenix
                 this.AdicionarCabecalho = AdicionarCabecalho;
                 if (this.AdicionarCabecalho)
                 {
-                    // Header record "2" (the employees file type) is written before any data, so it always comes first.
+                    // Header record "2" (the employees file type) is written before any data, so it
+                    // always comes first.
                     GravarRegistro("2");
                 }
             }

@@ -82,7 +82,7 @@ namespace RepSimulado
 
         public void Dispose()
         {
-            _udp.Close();
+            _udp.Client.Close();
         }
 
         void Escutar()
