@@ -165,8 +165,9 @@ namespace Galrenix
             {
                 String CmdSQL;
 
-                CmdSQL = "UPDATE Configuracoes SET cfgValor = " + cFormatar.Aspa(Cfg.Valor) + " WHERE cfgParametro = " + cFormatar.Aspa(Cfg.Parametro);
-                _Banco.ExecutarQuery(CmdSQL);
+                CmdSQL = "DELETE FROM Configuracoes WHERE cfgParametro = @cfgParametro";
+                _Banco.AdicionarParametro("@cfgParametro", Cfg.Parametro);
+                _Banco.ExecutarCommand(CmdSQL);
 
                 return true;
             }

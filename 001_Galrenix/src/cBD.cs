@@ -81,12 +81,13 @@ namespace Galrenix
         }
 
         /// <summary>
-        /// Each call opens a new connection and replaces the old one without closing it.
+        /// Each call closes the connection that is open and opens a new one.
         /// </summary>
         public void Conectar()
         {
             try
             {
+                Desconectar();
                 _cn = new OleDbConnection(ConnectionString);
                 _cn.Open();
             }
@@ -146,7 +147,9 @@ namespace Galrenix
             }
             catch (Exception)
             {
-                RollbackTrans();
+                // Without a transaction (BeginTrans failed) there is nothing to roll back.
+                if (_tr != null)
+                    RollbackTrans();
                 throw;
             }
         }
@@ -173,7 +176,9 @@ namespace Galrenix
             }
             catch (Exception)
             {
-                RollbackTrans();
+                // Without a transaction (BeginTrans failed) there is nothing to roll back.
+                if (_tr != null)
+                    RollbackTrans();
                 throw;
             }
         }

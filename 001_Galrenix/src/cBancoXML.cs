@@ -40,6 +40,10 @@ namespace Galrenix
         private bool _gravando;
         private bool _temPendencia;
 
+        // Serializes the timer's and the callers' access to the DataSets and their files, which
+        // may be the same file for several instances.
+        private static readonly object _trava = new object();
+
 
         /// <summary>
         /// Referencia o Dataset com os dados
@@ -105,7 +109,8 @@ namespace Galrenix
                     if (!this.GerarXSD())
                         return;
 
-                this.CarregarXML();
+                if (!this.CarregarXML())
+                    return;
 
                 _relogio = new System.Timers.Timer();
                 _relogio.Interval = 250;
@@ -175,11 +180,14 @@ namespace Galrenix
         {
             try
             {
-                DataRow dr = _dsXML.Tables[_nomeBanco].NewRow();
-                _dsXML.Tables[_nomeBanco].Rows.Add(dr);
-                _temPendencia = true;
+                lock (_trava)
+                {
+                    DataRow dr = _dsXML.Tables[_nomeBanco].NewRow();
+                    _dsXML.Tables[_nomeBanco].Rows.Add(dr);
+                    _temPendencia = true;
 
-                return dr;
+                    return dr;
+                }
             }
             catch (Exception ex)
             {
@@ -198,9 +206,12 @@ namespace Galrenix
         {
             try
             {
-                _dsXML.Tables[_nomeBanco].Rows.Remove(dr);
-                _temPendencia = true;
-                return true;
+                lock (_trava)
+                {
+                    _dsXML.Tables[_nomeBanco].Rows.Remove(dr);
+                    _temPendencia = true;
+                    return true;
+                }
             }
             catch (Exception ex)
             {
@@ -217,9 +228,16 @@ namespace Galrenix
         {
             try
             {
-                _retardarGravacao = true;
-                _temPendencia = true;
-                _dsXML.WriteXml(_arquivoXML);
+                // An instance whose file could not be read has no timer and never writes over it.
+                if (_relogio == null)
+                    return false;
+
+                lock (_trava)
+                {
+                    _retardarGravacao = true;
+                    _temPendencia = true;
+                    _dsXML.WriteXml(_arquivoXML);
+                }
 
                 return true;
             }
@@ -241,24 +259,29 @@ namespace Galrenix
                 if (_gravando)
                     return;
 
-                if (!_dsXML.HasChanges() && !_temPendencia)
-                    return;
-
-                if (_retardarGravacao)
+                lock (_trava)
                 {
-                    _retardarGravacao = false;
-                    return;
-                }
+                    if (!_dsXML.HasChanges() && !_temPendencia)
+                        return;
 
-                _gravando = true;
-                _dsXML.AcceptChanges();
-                _temPendencia = false;
-                _dsXML.WriteXml(_arquivoXML);
-                _gravando = false;
+                    if (_retardarGravacao)
+                    {
+                        _retardarGravacao = false;
+                        return;
+                    }
+
+                    _gravando = true;
+                    _dsXML.AcceptChanges();
+                    _temPendencia = false;
+                    _dsXML.WriteXml(_arquivoXML);
+                    _gravando = false;
+                }
             }
             catch (Exception ex)
             {
                 ErrorException = ex;
+                // The write is tried again on the next tick.
+                _temPendencia = true;
                 _gravando = false;
             }
         }
@@ -266,7 +289,7 @@ namespace Galrenix
         /// <summary>
         /// Carrega o arquivo de banco de dados XML para a memoria.
         /// </summary>
-        private void CarregarXML()
+        private bool CarregarXML()
         {
             try
             {
@@ -277,11 +300,12 @@ namespace Galrenix
                 _dsXML.ReadXml(_arquivoXML);
 
                 _dsXML.AcceptChanges();
-                
+                return true;
             }
             catch (Exception ex)
             {
                 ErrorException = ex;
+                return false;
             }
         }
 

@@ -638,9 +638,10 @@ namespace Galrenix
                         }
 
                         // Leading and trailing commas are removed so "1,2,3," doesn't yield an
-                        // empty last item that Byte.Parse would reject.
+                        // empty last item that Byte.Parse would reject. A delete-only record
+                        // (Acao 2) may leave the template empty.
                         var template = Registro[2].Trim().TrimEnd(',').TrimStart(',');
-                        var reg = template.Split(',');
+                        var reg = Bio.Acao == 2 && template.Equals("") ? new string[0] : template.Split(',');
                         if (reg.Length > 512)
                         {
                             errMessage = "Template com tamanho incorreto! [Registro=" + Linha + "]";

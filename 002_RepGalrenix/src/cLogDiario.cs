@@ -11,10 +11,9 @@ namespace RepGalrenix
 
         public cLogDiario(string NomeArquivo)
         {
+            // The day's file name is made on each record, so a long-running instance moves to a
+            // new file each day.
             _nomeArquivo = NomeArquivo;
-            // Date is fixed when the log is created, so a long-running instance keeps writing to
-            // the same day's file.
-            _nomeArquivo = DefinirNomeArquivo();
         }
 
         string MontarRegistro(string Mensagem)
@@ -39,11 +38,12 @@ namespace RepGalrenix
 
         string DefinirNomeArquivo()
         {
-            // Directory part is dropped, so the log lands in the current working directory, e.g.
-            // "log.txt" becomes "log_YYYYMMDD.txt".
+            // The directory is kept, e.g. "log.txt" becomes "log_YYYYMMDD.txt" in the current
+            // working directory and "C:\Logs\log.txt" becomes "C:\Logs\log_YYYYMMDD.txt".
             var strName = Path.GetFileNameWithoutExtension(_nomeArquivo);
             var strExt = Path.GetExtension(_nomeArquivo);
-            var strPath = strName + "_" + new cFuncoes().FormatarDataAAAAMMDD() + strExt;
+            var strPath = Path.Combine(Path.GetDirectoryName(_nomeArquivo),
+                                       strName + "_" + new cFuncoes().FormatarDataAAAAMMDD() + strExt);
             return strPath;
         }
 
@@ -53,7 +53,7 @@ namespace RepGalrenix
             {
                 // File is opened and closed on every record so each line reaches disk; write
                 // failures are swallowed so logging never stops the caller.
-                StreamWriter Arquivo = new StreamWriter(_nomeArquivo, true, System.Text.Encoding.Default);
+                StreamWriter Arquivo = new StreamWriter(DefinirNomeArquivo(), true, System.Text.Encoding.Default);
                 Arquivo.WriteLine(Registro);
                 Arquivo.Close();
             }

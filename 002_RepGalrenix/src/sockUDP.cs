@@ -98,11 +98,11 @@ namespace RepGalrenix
 
         void EnviarPacote(string IP, int Porta, byte[] Pacote, ref byte[] Resposta)
         {
+            UdpClient _UDP = new UdpClient();
             try
             {
                 System.Net.IPAddress EndIP = System.Net.IPAddress.Parse(IP);
                 IPEndPoint EndPoint = new IPEndPoint(EndIP, Porta);
-                UdpClient _UDP = new UdpClient();
                 _UDP.Connect(EndPoint);
                 _UDP.Send(Pacote, Pacote.Length);
 
@@ -136,6 +136,11 @@ namespace RepGalrenix
             catch
             {
                 throw;
+            }
+            finally
+            {
+                // Also closes the socket when Connect, Send or Receive throws.
+                _UDP.Close();
             }
         }
 

@@ -246,8 +246,7 @@ namespace Galrenix.Tests
             Assert.Equal("NÃO INFORMADO", Cfg.GetBiometria(new tbConfiguracoes { Valor = "7" }).Descricao);
 
             Assert.True(Cfg.ExcluirCFG(new tbConfiguracoes { Parametro = ConfigDefines.VERSAO_BD, Valor = "" }));
-            Assert.True(Cfg.Buscar(ConfigDefines.VERSAO_BD));
-            Assert.Equal("", Cfg.ListaCFG.Single().Valor);
+            Assert.False(Cfg.Existe(ConfigDefines.VERSAO_BD));
             Assert.False(Cfg.Buscar("NADA"));
         }
 
@@ -351,6 +350,29 @@ namespace Galrenix.Tests
             Assert.Equal(new[] { "012345678900 JOSE DA SILVA A", "098765432100 JOSE E" },
                 Log.Rows.Cast<DataRow>().Select(r => r["PIS"] + " " + r["Nome"] + " " + r["Acao"]));
             Assert.Equal("012345678900", Tpt.CarregarBancoXML("BIO901").dataSet.Tables[0].Rows.Cast<DataRow>().Single()["PIS"]);
+        }
+
+        [Fact]
+        public void Log_XML_ilegivel_fica_e_gravacao_que_falhou_e_repetida()
+        {
+            string Arquivo = Path.Combine(Path.GetDirectoryName(typeof(cBancoXML).Assembly.Location), "BIO903.xml");
+            File.WriteAllText(Arquivo, "<BIO903>");
+            cTemplates Tpt = new cTemplates(_bd);
+            Tpt.LogarBIO(Pessoa("12345678900"), new List<tbREP> { new tbREP { Numero = 903, Habilitado = true } });
+            Assert.Equal("<BIO903>", File.ReadAllText(Arquivo));
+
+            File.Delete(Arquivo);
+            cBancoXML Log = Tpt.CarregarBancoXML("BIO903");
+            using (new FileStream(Arquivo, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                Log.CriarNovaLinha()["PIS"] = "012345678900";
+                for (int i = 0; i < 100 && Log.ErrorException == null; i++)
+                    System.Threading.Thread.Sleep(50);
+                Assert.IsType<IOException>(Log.ErrorException);
+            }
+            for (int i = 0; i < 100 && !File.ReadAllText(Arquivo).Contains("012345678900"); i++)
+                System.Threading.Thread.Sleep(50);
+            Assert.Equal("012345678900", Tpt.CarregarBancoXML("BIO903").dataSet.Tables[0].Rows.Cast<DataRow>().Single()["PIS"]);
         }
 
         [Fact]

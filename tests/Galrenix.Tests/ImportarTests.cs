@@ -108,6 +108,9 @@ namespace Galrenix.Tests
 
             Assert.True(Importar(Arquivo("4", "2;12345678900;0")), _descricao);
             Assert.Equal(0, _dispositivo.QtdeTemplates(12345678900));
+            Assert.True(Importar(Arquivo("4", "1;12345678900;1,2")));
+            Assert.True(Importar(Arquivo("4", "2;12345678900;")), _descricao);
+            Assert.Equal(0, _dispositivo.QtdeTemplates(12345678900));
         }
 
         [Fact]
