@@ -1,7 +1,7 @@
 #!/bin/bash
 # Starts the PostgreSQL server that stands in for the Access database (see stubs/OleDb) on
 # 127.0.0.1, creates the role and database galrenix when missing, and loads the schema
-# (001_Galrenix/Galrenix.sql) and the Access functions (stubs/OleDb/access.sql).
+# (Galrenix/Galrenix.sql) and the Access functions (stubs/OleDb/access.sql).
 # Settings: GALRENIX_PGDATA (data folder), GALRENIX_PGPORT (default 5433).
 set -euo pipefail
 cd "$(dirname "$0")/.."
@@ -33,5 +33,5 @@ fi
 if [ -z "$($PSQL -U postgres -tAc "SELECT 1 FROM pg_database WHERE datname = 'galrenix'")" ]; then
     $PSQL -U postgres -c "CREATE DATABASE galrenix OWNER galrenix"
 fi
-$PSQL -U galrenix -d galrenix -f 001_Galrenix/Galrenix.sql -f stubs/OleDb/access.sql
+$PSQL -U galrenix -d galrenix -f Galrenix/Galrenix.sql -f stubs/OleDb/access.sql
 echo "PostgreSQL em 127.0.0.1:$PORTA, banco galrenix: Host=127.0.0.1;Port=$PORTA;Username=galrenix;Password=galrenix;Database=galrenix"
