@@ -754,9 +754,9 @@ namespace RepGalrenix
                 {
                     // The range checks above still let through dates such as 31/02. Building a
                     // DateTime rejects them. The object itself is not used.
-                    DateTime _teste = new DateTime(_AnoInicial, _MesInicial, _DiaInicial);
+                    new DateTime(_AnoInicial, _MesInicial, _DiaInicial);
                 }
-                catch (Exception ex1)
+                catch (Exception)
                 {
                     ErrorException = new Exception(string.Format("Formato de data inicial inválido=[{0}]", Data.ToString()));
                     return false;
@@ -772,9 +772,9 @@ namespace RepGalrenix
 
                 try
                 {
-                    DateTime _teste = new DateTime(_AnoFinal, _MesFinal, _DiaFinal);
+                    new DateTime(_AnoFinal, _MesFinal, _DiaFinal);
                 }
-                catch (Exception ex1)
+                catch (Exception)
                 {
                     ErrorException = new Exception(string.Format("Formato de data final inválido=[{0}]", Data.ToString()));
                     return false;
@@ -813,23 +813,23 @@ namespace RepGalrenix
                 // got NSR 500 last time passes 500 and the request starts at 501.
                 NSR++;
 
-                byte[] _QRA = new byte[13];
+                byte[] _DadosSinc = new byte[13];
 
-                _QRA[0] = 151; //SINCRO. EVENTOS ASSINADOS CHAVE PRIVADA
+                _DadosSinc[0] = 151; //SINCRO. EVENTOS ASSINADOS CHAVE PRIVADA
 
                 // Bytes 1-4 of the request carry the NSR in BitConverter order, which is
                 // little-endian on the usual x86/x64 hosts. Bytes 5-12 carry the start and end
                 // dates as year (2 bytes), month, day.
-                Array.Copy(BitConverter.GetBytes(NSR), 0, _QRA, 1, 4);
+                Array.Copy(BitConverter.GetBytes(NSR), 0, _DadosSinc, 1, 4);
 
-                _QRA[5] = BitConverter.GetBytes(_AnoInicial)[0];
-                _QRA[6] = BitConverter.GetBytes(_AnoInicial)[1];
-                _QRA[7] = _MesInicial;
-                _QRA[8] = _DiaInicial;
-                _QRA[9] = BitConverter.GetBytes(_AnoFinal)[0];
-                _QRA[10] = BitConverter.GetBytes(_AnoFinal)[1];
-                _QRA[11] = _MesFinal;
-                _QRA[12] = _DiaFinal;
+                _DadosSinc[5] = BitConverter.GetBytes(_AnoInicial)[0];
+                _DadosSinc[6] = BitConverter.GetBytes(_AnoInicial)[1];
+                _DadosSinc[7] = _MesInicial;
+                _DadosSinc[8] = _DiaInicial;
+                _DadosSinc[9] = BitConverter.GetBytes(_AnoFinal)[0];
+                _DadosSinc[10] = BitConverter.GetBytes(_AnoFinal)[1];
+                _DadosSinc[11] = _MesFinal;
+                _DadosSinc[12] = _DiaFinal;
 
                 string _Resposta = "";
 
@@ -839,7 +839,7 @@ namespace RepGalrenix
                 {
                     _Resposta = "";
 
-                    if (!EnviarDadosSYNC(IP, Porta, Senha, _QRA, ref _Resposta, eSentidoDados.LerAFD))
+                    if (!EnviarDadosSYNC(IP, Porta, Senha, _DadosSinc, ref _Resposta, eSentidoDados.LerAFD))
                     {
                         // The writer is closed even on a failed exchange, so whatever records were
                         // already received still reach the table or list passed by ref.
@@ -870,7 +870,7 @@ namespace RepGalrenix
                             // again. The request therefore names the next record, not the one
                             // already received.
                             NSR++;
-                            Array.Copy(BitConverter.GetBytes(NSR), 0, _QRA, 1, 4);
+                            Array.Copy(BitConverter.GetBytes(NSR), 0, _DadosSinc, 1, 4);
                         }
                     }
 
@@ -1817,7 +1817,7 @@ namespace RepGalrenix
 
                     case eParamSetConfig.Reiniciar:
                         // Restart is the command byte alone. Valor is ignored.
-                        Dados = new byte[1] { 9 };
+                        Dados = new byte[1] { (byte)eParamSetConfig.Reiniciar };
                         break;
 
                     // eParamSetConfig values without a case here, or numbers passed in from COM
@@ -2052,9 +2052,9 @@ namespace RepGalrenix
                 {
                     // This catches dates the range checks allow but the calendar does not, such as
                     // 30 February.
-                    DateTime _teste = new DateTime(_Ano, _Mes, _Dia, _Hora, _Minuto, _Segundo);
+                    new DateTime(_Ano, _Mes, _Dia, _Hora, _Minuto, _Segundo);
                 }
-                catch (Exception ex1)
+                catch (Exception)
                 {
                     ErrorException = new Exception(string.Format("Formato de data inválido=[{0}]", Data.ToString()));
                     return false;
@@ -2183,21 +2183,21 @@ namespace RepGalrenix
         /// <returns>Retorna TRUE se a operação for realizada com sucesso. Caso contrário, retorna FALSE.</returns>
         private bool VerificarCampoInt32(string Campo, string Valor, int Minimo, int Maximo, ref int Retorno)
         {
-            int _Short;
+            int _Int;
 
-            if (!int.TryParse(Valor, out _Short))
+            if (!int.TryParse(Valor, out _Int))
             {
                 ErrorException = new Exception(string.Format("{0} inválido=[{1}]", Campo, Valor));
                 return false;
             }
 
-            if (_Short < Minimo || _Short > Maximo)
+            if (_Int < Minimo || _Int > Maximo)
             {
                 ErrorException = new Exception(string.Format("Valor para {0} inválido=[{1}]. Valores válidos entre {2} e {3}.", Campo, Valor, Minimo.ToString(), Maximo.ToString()));
                 return false;
             }
 
-            Retorno = _Short;
+            Retorno = _Int;
             return true;
         }
 

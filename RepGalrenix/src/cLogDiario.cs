@@ -20,14 +20,14 @@ namespace RepGalrenix
         {
             // Frame 2 skips MontarRegistro and Adicionar, so the record names the method that
             // called Adicionar.
-            StackFrame _frame = new StackFrame(2);
-            StringBuilder b = new StringBuilder();
-            b.Append(DateTime.Now.ToLongTimeString());
-            b.Append(" - ");
-            b.Append(_frame.GetMethod().Name);
-            b.Append(" - ");
-            b.Append(Mensagem);
-            return b.ToString();
+            StackFrame Frame = new StackFrame(2);
+            StringBuilder Registro = new StringBuilder();
+            Registro.Append(DateTime.Now.ToLongTimeString());
+            Registro.Append(" - ");
+            Registro.Append(Frame.GetMethod().Name);
+            Registro.Append(" - ");
+            Registro.Append(Mensagem);
+            return Registro.ToString();
         }
 
         public void Adicionar(string Mensagem)

@@ -51,43 +51,43 @@ namespace RepGalrenix
                 // data bytes give a 15-byte packet.
                 int TamanhoSegundaParte = 8,
                     TamanhoDados = Dados.Length,
-                    PostDLE = 0, PostSOH = 1, PostTransacao = 2, PostSenha = 3, PostTamanho = 3, PostData = 3 + 2,
-                    PostDLE2 = PostData + TamanhoDados, PostETX = PostDLE2 + 1, PostBCC = PostETX + 1;
+                    PosDLE = 0, PosSOH = 1, PosTransacao = 2, PosSenha = 3, PosTamanho = 3, PosData = 3 + 2,
+                    PosDLE2 = PosData + TamanhoDados, PosETX = PosDLE2 + 1, PosBCC = PosETX + 1;
 
                 // Shifts every field after the password by its 4 bytes.
                 TamanhoSegundaParte += 4;
-                PostTamanho += 4;
-                PostData += 4;
-                PostDLE2 += 4;
-                PostETX += 4;
-                PostBCC += 4;
+                PosTamanho += 4;
+                PosData += 4;
+                PosDLE2 += 4;
+                PosETX += 4;
+                PosBCC += 4;
 
                 Pacote = new byte[TamanhoDados + TamanhoSegundaParte];
 
                 //Adicionar o DLE+SOH
-                Pacote[PostDLE] = DLE;
-                Pacote[PostSOH] = SOH;
+                Pacote[PosDLE] = DLE;
+                Pacote[PosSOH] = SOH;
 
                 //Adiciona o BYTE de transação aleatorio
-                Pacote[PostTransacao] = new cFuncoes().ByteRandomico();
+                Pacote[PosTransacao] = new cFuncoes().ByteRandomico();
 
                 //Adiciona o Hash de senha (Embaralha a senha)
-                var HashSenha = new cFuncoes().EmbaralharSenha(Senha, Pacote[PostTransacao]);
+                var HashSenha = new cFuncoes().EmbaralharSenha(Senha, Pacote[PosTransacao]);
                 byte[] bHashSenha = BitConverter.GetBytes(HashSenha);
-                Array.Copy(bHashSenha, 0, Pacote, PostSenha, bHashSenha.Length);
+                Array.Copy(bHashSenha, 0, Pacote, PosSenha, bHashSenha.Length);
 
                 //ADiciona o tamanho dos dados
-                Array.Copy(BitConverter.GetBytes(TamanhoDados), 0, Pacote, PostTamanho, 2);
+                Array.Copy(BitConverter.GetBytes(TamanhoDados), 0, Pacote, PosTamanho, 2);
 
                 //Adiciona os Dados
-                Array.Copy(Dados, 0, Pacote, PostData, TamanhoDados);
+                Array.Copy(Dados, 0, Pacote, PosData, TamanhoDados);
 
                 //Adiciona o DLE+ETX
-                Pacote[PostDLE2] = DLE;
-                Pacote[PostETX] = ETX;
+                Pacote[PosDLE2] = DLE;
+                Pacote[PosETX] = ETX;
 
                 //Calcula o BlockCheckChar - Soma os bytes do PacoteEntrada - Limita em 256
-                Pacote[PostBCC] = CalcularBCC(Pacote);
+                Pacote[PosBCC] = CalcularBCC(Pacote);
 
             }
             catch
@@ -98,13 +98,13 @@ namespace RepGalrenix
 
         void EnviarPacote(string IP, int Porta, byte[] Pacote, ref byte[] Resposta)
         {
-            UdpClient _UDP = new UdpClient();
+            UdpClient UDP = new UdpClient();
             try
             {
                 System.Net.IPAddress EndIP = System.Net.IPAddress.Parse(IP);
                 IPEndPoint EndPoint = new IPEndPoint(EndIP, Porta);
-                _UDP.Connect(EndPoint);
-                _UDP.Send(Pacote, Pacote.Length);
+                UDP.Connect(EndPoint);
+                UDP.Send(Pacote, Pacote.Length);
 
                 var DataInicio = DateTime.Now;
                 // Polls every 5 ms for a reply and gives up after 2000 ms, closing the socket
@@ -113,7 +113,7 @@ namespace RepGalrenix
 
                 while (true)
                 {
-                    if (_UDP.Available > 0)
+                    if (UDP.Available > 0)
                     {
                         break;
                     }
@@ -122,7 +122,7 @@ namespace RepGalrenix
                         //Contar tempo para timeout
                         if (VerificarTimeOut(DataInicio, 2000))
                         {
-                            _UDP.Close();
+                            UDP.Close();
                             throw new Exception(string.Format("Ocorreu timeout de comunicação com {0}:{1}", IP, Porta.ToString()));
                         }
                     }
@@ -130,8 +130,8 @@ namespace RepGalrenix
                 }
 
                 // Reads only one datagram; anything else waiting is left unread.
-                Resposta = _UDP.Receive(ref EndPoint);
-                _UDP.Close();
+                Resposta = UDP.Receive(ref EndPoint);
+                UDP.Close();
             }
             catch
             {
@@ -140,7 +140,7 @@ namespace RepGalrenix
             finally
             {
                 // Also closes the socket when Connect, Send or Receive throws.
-                _UDP.Close();
+                UDP.Close();
             }
         }
 
@@ -151,7 +151,7 @@ namespace RepGalrenix
                 // Reply has no password field, so its control overhead is 8 bytes and data starts
                 // at 5; the trailer is located from the end of the packet.
                 int TamanhoControle = 8,
-                    PostDLE = 0, PostSOH = 1, PostTamanho = 3, PostData = 5, PostDLE2 = Pacote.Length - 3, PostETX = PostDLE2 + 1, PostBCC = PostETX + 1;
+                    PosDLE = 0, PosSOH = 1, PosTamanho = 3, PosData = 5, PosDLE2 = Pacote.Length - 3, PosETX = PosDLE2 + 1, PosBCC = PosETX + 1;
 
                 //Verifica se o tamanho da mensagem está correto - Tem que ser maior que o tamanho de controle
                 int TamanhoDados = Pacote.Length - TamanhoControle;
@@ -164,54 +164,54 @@ namespace RepGalrenix
 
 
                 //Verificar Primeiro DLE
-                if (Pacote[PostDLE] != DLE)
+                if (Pacote[PosDLE] != DLE)
                 {
-                    throw new Exception("Primeiro DLE errado. " + Pacote[PostDLE].ToString());
+                    throw new Exception("Primeiro DLE errado. " + Pacote[PosDLE].ToString());
                 }
 
                 //Verificar o SOH
-                if (Pacote[PostSOH] != SOH)
+                if (Pacote[PosSOH] != SOH)
                 {
-                    throw new Exception("SOH errado. " + Pacote[PostSOH].ToString());
+                    throw new Exception("SOH errado. " + Pacote[PosSOH].ToString());
                 }
 
                 //Buscar tamanho - Converter os dois bytes em Int16
-                TamanhoDados = BitConverter.ToInt16(Pacote, PostTamanho);
+                TamanhoDados = BitConverter.ToInt16(Pacote, PosTamanho);
                 if ((TamanhoDados + TamanhoControle) != Pacote.Length)
                 {
                     throw new Exception("Tamanho retornado errado. Esperado " + (TamanhoDados + TamanhoControle).ToString() + " veio " + Pacote.Length.ToString());
                 }
 
                 //Verificar o segundo DLE
-                if (Pacote[PostDLE2] != DLE)
+                if (Pacote[PosDLE2] != DLE)
                 {
-                    throw new Exception("Segundo DLE errado. " + Pacote[PostDLE2].ToString());
+                    throw new Exception("Segundo DLE errado. " + Pacote[PosDLE2].ToString());
                 }
 
                 //Verificar o ETX
-                if (Pacote[PostETX] != ETX)
+                if (Pacote[PosETX] != ETX)
                 {
-                    throw new Exception("ETX errado. " + Pacote[PostETX].ToString());
+                    throw new Exception("ETX errado. " + Pacote[PosETX].ToString());
                 }
 
                 //Verificar o BCC
                 int BCC = 0;
                 // Sum of all bytes before BCC, modulo 256; e.g. bytes totalling 300 give 44.
-                for (int i = 0; i < PostBCC; i++)
+                for (int i = 0; i < PosBCC; i++)
                 {
                     BCC = BCC + Pacote[i];
                 }
                 BCC = BCC % 256;
 
-                if (Pacote[PostBCC] != (byte)BCC)
+                if (Pacote[PosBCC] != (byte)BCC)
                 {
-                    throw new Exception("BCC errado. Esperado " + BCC.ToString() + " veio " + Pacote[PostBCC].ToString());
+                    throw new Exception("BCC errado. Esperado " + BCC.ToString() + " veio " + Pacote[PosBCC].ToString());
                 }
 
 
                 //Recuperar Dados
                 Dados = new byte[TamanhoDados];
-                Array.Copy(Pacote, PostData, Dados, 0, TamanhoDados);
+                Array.Copy(Pacote, PosData, Dados, 0, TamanhoDados);
                 return true;
             }
             catch
