@@ -212,7 +212,7 @@ namespace Galrenix
 			} else if ((campo is DateTime)) {
 				DateTime dtAux = (DateTime)campo;
 				// The year is not padded, so years below 1000 give fewer than eight characters.
-				return dtAux.Year.ToString().ToString() + dtAux.Month.ToString().PadLeft(2, '0') + dtAux.Day.ToString().PadLeft(2, '0');
+				return dtAux.Year.ToString() + dtAux.Month.ToString().PadLeft(2, '0') + dtAux.Day.ToString().PadLeft(2, '0');
 			} else {
 				throw new Exception("Tipo da variável informada não reconhecido. Utilize String no formato DD/MM/AAAA ou uma variável do tipo DateTime!");
 			}

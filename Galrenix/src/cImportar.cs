@@ -522,7 +522,7 @@ namespace Galrenix
             {
                 // Fields are ';'-separated with no quoting, so a ';' inside a name or company
                 // shifts the columns.
-                string[] Registro = Linha.ToString().Split(';');
+                string[] Registro = Linha.Split(';');
 
                 switch (TipoArquivo)
                 {
@@ -592,7 +592,6 @@ namespace Galrenix
 
                     case eTipoArquivo.Empregador:
                         tbEmpregador Emp = new tbEmpregador();
-                        cEmpregador cemp = new cEmpregador(null);
 
                         if (Registro.Length < 6)
                         {
@@ -608,7 +607,7 @@ namespace Galrenix
                             return false;
                         }
 
-                        Emp.TipoDoc     = (int)cFormatar.VerificarCampoINT(Registro[1]);
+                        Emp.TipoDoc     = cFormatar.VerificarCampoINT(Registro[1]);
                         Emp.NumeroDoc   = Registro[2];
                         Emp.CEI         = Registro[3];
                         Emp.RazaoSocial = Registro[4];

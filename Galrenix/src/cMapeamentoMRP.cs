@@ -7,8 +7,8 @@ namespace Galrenix
 {
     #region Classe de Dados 
     /// <summary>
-    /// One stored range: the NSR values mapInicial..mapNSRFinal on one device belong to the date
-    /// mapData.
+    /// One stored range: the NSR values mapNSRInicial..mapNSRFinal on one device belong to the
+    /// date mapData.
     /// </summary>
     public class tbMapeamentoMRP
     {

@@ -174,8 +174,8 @@ namespace Galrenix
                 return false;
             }
 
-            long a;
-            if (!long.TryParse(PES.PIS, out a))
+            long lValor;
+            if (!long.TryParse(PES.PIS, out lValor))
             {
                 errMessage = "Informe um PIS válido! (apenas números)";
                 return false;
@@ -290,13 +290,13 @@ namespace Galrenix
         /// </summary>
         public void LogarPES(tbPessoas PES, string Acao, List<tbREP> ListaREP)
         {
-            cPessoas objBancoXML = new cPessoas(_Banco);
+            cPessoas objPessoas = new cPessoas(_Banco);
 
             foreach (tbREP REP in ListaREP)
             {
                 if (REP.Habilitado)
                 {
-                    objBancoXML.AdicionarLogBancoXML(NomeArquivo + REP.Numero, PES, Acao);
+                    objPessoas.AdicionarLogBancoXML(NomeArquivo + REP.Numero, PES, Acao);
                 }
             }
         }

@@ -78,12 +78,12 @@ namespace Galrenix
                 case RepGalrenix.REP.eParamSetConfig.Senha:
                     return Senha.ToString();
                 case RepGalrenix.REP.eParamSetConfig.InicioHorarioVerao:
-                    return InicioHrVerao.ToString().PadRight(14, '0');
+                    return InicioHrVerao.PadRight(14, '0');
                 case RepGalrenix.REP.eParamSetConfig.FimHorarioVerao:
-                    return FimHrVerao.ToString().PadRight(14, '0');
-                        case RepGalrenix.REP.eParamSetConfig.AjusteRelogio:
-                            return cFormatar.FormatarDataAAAAMMDD() + cFormatar.FormatarHoraHHMMSS();
-                    default:
+                    return FimHrVerao.PadRight(14, '0');
+                case RepGalrenix.REP.eParamSetConfig.AjusteRelogio:
+                    return cFormatar.FormatarDataAAAAMMDD() + cFormatar.FormatarHoraHHMMSS();
+                default:
                     return "";
             }
             
